@@ -189,7 +189,7 @@ namespace TiledConverter
             // The count is read but never used.
             int i;
             i = xmlDoc.DocumentElement.ChildNodes.Count;
-            getAttributes(xmlDoc.DocumentElement);
+            getAttributes(xmlDoc.DocumentElement, "");
             print("");
             getNodes(xmlDoc.DocumentElement.ChildNodes, xmlDoc.DocumentElement.Name);
         }
@@ -213,7 +213,7 @@ namespace TiledConverter
                 // elements with at least one child or attribute path reaching here.
                 if (xmlndn.Attributes.Count > 0)
                 {
-                    getAttributes(xmlndn);
+                    getAttributes(xmlndn, parent);
                 }
 
                 nodesCount = xmlndn.ChildNodes.Count;
@@ -237,7 +237,7 @@ namespace TiledConverter
 
 
         //-----------------------------------
-        void getAttributes(XmlNode node)
+        void getAttributes(XmlNode node, string parent)
         {
             string type;
 
@@ -246,6 +246,11 @@ namespace TiledConverter
                 print("  (" + node.Name + "." + xmla.Name + ") " + xmla.Value);
 
                 type = node.Name + "." + xmla.Name;
+                // A property of an object gets its own tags, apart from the map's properties.
+                if (parent.EndsWith(".object.properties"))
+                {
+                    type = "object." + type;
+                }
                 // For "data", the encoding attribute gates the payload: anything but base64 aborts
                 // the whole conversion, and base64 writes the element text, not the attribute
                 // value.
@@ -357,6 +362,8 @@ namespace TiledConverter
                 case "object.gid": writeWord(M_O_OBJECT, data); break;
                 case "object.x": writeWord(M_O_X, data); break;
                 case "object.y": writeWord(M_O_Y, data); break;
+                case "object.property.name": writeString(M_O_PROPERTY_NAME, data); break;
+                case "object.property.value": writeString(M_O_PROPERTY_VALUE, data); break;
                 default: break;
             };
         }
