@@ -101,7 +101,7 @@ namespace TiledConverter
                     }
                     catch (OperationCanceledException)
                     {
-                        MessageBox.Show("Only base64 encoding data supported. Change Tiled settings.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("Only uncompressed base64 encoding data supported. Change Tiled settings.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         xmlDoc = null;
                         newfile.Close();
                         try
@@ -229,6 +229,11 @@ namespace TiledConverter
                     }
                     else
                     {
+                        // Tiles stored as XML elements have no encoding attribute.
+                        if (xmlndn.Attributes["encoding"] == null)
+                        {
+                            throw new OperationCanceledException();
+                        }
                         print("");
                     }
                 }
@@ -251,16 +256,16 @@ namespace TiledConverter
                 {
                     type = "object." + type;
                 }
-                // For "data", the encoding attribute gates the payload: anything but base64 aborts
-                // the whole conversion, and base64 writes the element text, not the attribute
-                // value.
+                // For "data", the encoding attribute gates the payload: anything but uncompressed
+                // base64 aborts the whole conversion, and base64 writes the element text, not the
+                // attribute value.
                 if (type != "data.encoding")
                 {
                     writeData(type, xmla.Value.ToString());
                 }
                 else
                 {
-                    if (xmla.Value != "base64")
+                    if (xmla.Value != "base64" || node.Attributes["compression"] != null)
                     {
                         throw new OperationCanceledException();
                     }
