@@ -90,14 +90,16 @@ namespace TiledConverter
 
                         readXml2();
 
-                        // Only reached when readXml2 returns normally; other exceptions skip this
-                        // and leave the writer open.
+                        // Only reached when readXml2 returns normally; each catch below closes the
+                        // writer itself.
                         newfile.Close();
                     }
-                    catch (IOException)
+                    // A folder without write rights throws UnauthorizedAccessException, not IOException.
+                    catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                     {
                         MessageBox.Show("Cant write data.", "Write error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         xmlDoc = null;
+                        newfile?.Close();
                     }
                     catch (OperationCanceledException)
                     {
@@ -112,6 +114,14 @@ namespace TiledConverter
                         {
                             MessageBox.Show("Cant delete created file. Delete it manually", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
+                    }
+                    // A value that its record can't hold, e.g. a tile width of 256 or an x of "12.5".
+                    catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+                    {
+                        MessageBox.Show("Cant convert value. " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        xmlDoc = null;
+                        newfile.Close();
+                        File.Delete(lvlname);
                     }
                 }
                 catch (XmlException)
@@ -209,9 +219,8 @@ namespace TiledConverter
 
             foreach (XmlNode xmlndn in nodelist)
             {
-                // Attributes is null for text and comment nodes; the Count check runs only on
-                // elements with at least one child or attribute path reaching here.
-                if (xmlndn.Attributes.Count > 0)
+                // Attributes is null for text and comment nodes.
+                if (xmlndn.Attributes != null && xmlndn.Attributes.Count > 0)
                 {
                     getAttributes(xmlndn, parent);
                 }
