@@ -63,7 +63,6 @@ namespace TiledConverter
         /// </summary>
         public bool parseFile()
         {
-            bool tmp = false;
             xmlDoc = null;
 
             try
@@ -153,7 +152,7 @@ namespace TiledConverter
                 }
             }
 
-            return tmp;
+            return false;
         }
 
         //------------------------------------------
@@ -170,7 +169,6 @@ namespace TiledConverter
 
             foreach (XmlNode xmlndn in xmlDoc.DocumentElement.ChildNodes)
             {
-                xmlata = xmlndn.Attributes;
                 foreach (XmlAttribute xmla in xmlndn.Attributes)
                 {
                     o_text.Text = o_text.Text + "(" + xmlndn.Name + ".";
@@ -196,9 +194,6 @@ namespace TiledConverter
         //-----------------------------------
         void readXml2()
         {
-            // The count is read but never used.
-            int i;
-            i = xmlDoc.DocumentElement.ChildNodes.Count;
             getAttributes(xmlDoc.DocumentElement, "");
             print("");
             getNodes(xmlDoc.DocumentElement.ChildNodes, xmlDoc.DocumentElement.Name);
@@ -270,7 +265,7 @@ namespace TiledConverter
                 // attribute value.
                 if (type != "data.encoding")
                 {
-                    writeData(type, xmla.Value.ToString());
+                    writeData(type, xmla.Value);
                 }
                 else
                 {
