@@ -87,9 +87,9 @@ namespace TiledConverter
                         // FileMode.Create truncates any existing .lvl of the same name.
                         newfile = new BinaryWriter(File.Open(lvlname, FileMode.Create));
 
-                        readXml2();
+                        convertXml();
 
-                        // Only reached when readXml2 returns normally; each catch below closes the
+                        // Only reached when convertXml returns normally; each catch below closes the
                         // writer itself.
                         newfile.Close();
                     }
@@ -192,7 +192,7 @@ namespace TiledConverter
         }
 
         //-----------------------------------
-        void readXml2()
+        void convertXml()
         {
             getAttributes(xmlDoc.DocumentElement, "");
             print("");
@@ -324,9 +324,9 @@ namespace TiledConverter
         /// </summary>
         void writeData(string type, string data)
         {
-            string tmp1;
-            bool cikle;
-            int tmp2;
+            string fileName;
+            bool searching;
+            int slash;
 
             switch (type)
             {
@@ -349,21 +349,21 @@ namespace TiledConverter
                 case "image.source":
                     // Keeps only the file name after the last "/", e.g. "../gfx/tiles.png" becomes
                     // "tiles.png". Backslash paths are kept whole.
-                    tmp1 = data;
-                    cikle = true;
-                    while (cikle)
+                    fileName = data;
+                    searching = true;
+                    while (searching)
                     {
-                        tmp2 = tmp1.IndexOf("/");
-                        if (tmp2 >= 0)
+                        slash = fileName.IndexOf("/");
+                        if (slash >= 0)
                         {
-                            tmp1 = tmp1.Substring(tmp1.IndexOf("/") + 1);
+                            fileName = fileName.Substring(slash + 1);
                         }
                         else
                         {
-                            cikle = false;
+                            searching = false;
                         }
                     }
-                    writeString(M_TS_IMAGE, tmp1); break;
+                    writeString(M_TS_IMAGE, fileName); break;
                 case "layer.name": writeString(M_L_NAME, data); break;
                 // Opacity is kept as text, since it is fractional, e.g. "0.5".
                 case "layer.opacity": writeString(M_L_OPACITY, data); break;
@@ -374,7 +374,7 @@ namespace TiledConverter
                 case "object.property.name": writeString(M_O_PROPERTY_NAME, data); break;
                 case "object.property.value": writeString(M_O_PROPERTY_VALUE, data); break;
                 default: break;
-            };
+            }
         }
 
         private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
