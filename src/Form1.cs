@@ -100,9 +100,11 @@ namespace TiledConverter
                         xmlDoc = null;
                         newfile?.Close();
                     }
-                    catch (OperationCanceledException)
+                    // Layer data that is not uncompressed base64, or a value that its record can't hold,
+                    // e.g. a tile width of 256 or an x of "12.5".
+                    catch (Exception ex) when (ex is OperationCanceledException || ex is FormatException || ex is OverflowException)
                     {
-                        MessageBox.Show("Only uncompressed base64 encoding data supported. Change Tiled settings.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(ex is OperationCanceledException ? "Only uncompressed base64 encoding data supported. Change Tiled settings." : "Cant convert value. " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         xmlDoc = null;
                         newfile.Close();
                         try
@@ -113,14 +115,6 @@ namespace TiledConverter
                         {
                             MessageBox.Show("Cant delete created file. Delete it manually", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
-                    }
-                    // A value that its record can't hold, e.g. a tile width of 256 or an x of "12.5".
-                    catch (Exception ex) when (ex is FormatException || ex is OverflowException)
-                    {
-                        MessageBox.Show("Cant convert value. " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                        xmlDoc = null;
-                        newfile.Close();
-                        File.Delete(lvlname);
                     }
                 }
                 catch (XmlException)
